@@ -1,0 +1,9 @@
+namespace DoNotSpy11.Repository
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class RegistrySettingRepository
+    {
+    }
+}

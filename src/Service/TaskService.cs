@@ -1,0 +1,9 @@
+namespace DoNotSpy11.Service
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class TaskService
+    {
+    }
+}
