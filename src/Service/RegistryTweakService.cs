@@ -5,7 +5,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using DoNotSpy11.@global;
-using DoNotSpy11.@global.Sys;
+using static DoNotSpy11.@global.Sys;
 using DoNotSpy11.Model;
 using DoNotSpy11.Properties;
 using DoNotSpy11.Repository;
@@ -518,7 +518,7 @@ namespace DoNotSpy11.Service
                     // applied. Silent runs skip it.
                     if (!silent)
                     {
-                        restorePoint = _restorePointService.RestorePoint();
+                        restorePoint = _restorePointService.RestorePoint(false);
                         if (!restorePoint)
                         {
                             CurrentlyApplying = false;

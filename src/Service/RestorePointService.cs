@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using DoNotSpy11.Forms;
 
 namespace DoNotSpy11.Service
 {
