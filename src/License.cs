@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+
 namespace DoNotSpy11
 {
     /* 
@@ -33,6 +35,7 @@ namespace DoNotSpy11
         public int Site_count { get; set; }
         public string Expires { get; set; }
         public string Activations_left { get; set; }
+        [JsonProperty("license")]
         public string LicenseText { get; set; }
         public string Item_name { get; set; }
         public string Checksum { get; set; }

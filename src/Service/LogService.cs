@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Windows.Forms;
 
 namespace DoNotSpy11.Service
 {
@@ -22,7 +21,7 @@ namespace DoNotSpy11.Service
             {
                 lock (LogLock)
                 {
-                    File.AppendAllText(Path.Combine(Application.StartupPath, "DoNotSpy11-Errors.log"),
+                    File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DoNotSpy11-Errors.log"),
                         DateTime.Now + ": " + text + Environment.NewLine + exception + Environment.NewLine);
                 }
             }

@@ -118,20 +118,15 @@ namespace DoNotSpy11.Service
                 string regPath = null;
 
                 GetRegPathWithoutKeyRootBranch(ref regKeyRootBranch, ref regPath, key);
-                // The path is split so the last segment can be deleted relative to its parent.
-                // Example: "SOFTWARE\A\B" splits to ["SOFTWARE","A","B"] and "B" is the name
-                // passed to DeleteSubKeyTree.
-                string[] k = regPath.Split("\\".ToCharArray());
 
                 // Opening for write acts only as an existence test; the key it returns is not used
                 // or closed.
                 if (regKeyRootBranch.OpenSubKey(regPath, true) != null)
                 {
-                    // DeleteSubKeyTree is called on the root hive with only the last segment. It
-                    // therefore removes a key of that name directly under the hive, not the nested
-                    // key at regPath, unless regPath has a single segment. The false argument
-                    // ignores a missing subkey.
-                    regKeyRootBranch.DeleteSubKeyTree(k[k.Length - 1], false);
+                    // DeleteSubKeyTree is called on the root hive with the whole path, so it
+                    // removes the nested key at regPath. The false argument ignores a missing
+                    // subkey.
+                    regKeyRootBranch.DeleteSubKeyTree(regPath, false);
                 }
 
                 regKeyRootBranch.Close();
@@ -381,9 +376,8 @@ namespace DoNotSpy11.Service
 
                 var isBinary = false; //if the registry value is binary
 
-                // "exists" here is only set by the markers "existing" and "ignore". The writer in
-                // SetRegistryTweak checks for "exists", so the two methods use different spellings
-                // for that marker.
+                // "exists" here is only set by the markers "exists" and "ignore", spelled as the
+                // writer in SetRegistryTweak checks them.
                 var exists = false; //if the setting will enabled if it is already there
 
                 //the return value
@@ -399,7 +393,7 @@ namespace DoNotSpy11.Service
                 }
 
                 //check if setting is supposed to indicate if the setting is enabled when a value for the setting is present
-                if (curVal != null && curVal.ToString() != 99.ToString(CultureInfo.InvariantCulture) && regValEnabled == "existing")
+                if (curVal != null && curVal.ToString() != 99.ToString(CultureInfo.InvariantCulture) && regValEnabled == "exists")
                 {
                     exists = true;
                 }

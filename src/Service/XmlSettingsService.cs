@@ -59,46 +59,40 @@ namespace DoNotSpy11.Service
 
                                             if (GlobalSettings.UseListViewInsteadOfTreeView)
                                             {
-                                                // An ID greater than the item count is skipped. This
-                                                // test compares the ID to the count only, while the
-                                                // loop below matches by item Name.
-                                                if (result <= listView.Items.Count)
+                                                var lvItemPosInList = -1;
+                                                for (var i = 0; i < listView.Items.Count; i++)
                                                 {
-                                                    var lvItemPosInList = -1;
-                                                    for (var i = 0; i < listView.Items.Count; i++)
+                                                    // Item names have to be integer IDs, otherwise
+                                                    // int.Parse throws and the comparison ends.
+                                                    var resultItem = int.Parse(listView.Items[i].Name, CultureInfo.InvariantCulture);
+                                                    if (resultItem.CompareTo(result) == 0)
                                                     {
-                                                        // Item names have to be integer IDs, otherwise
-                                                        // int.Parse throws and the comparison ends.
-                                                        var resultItem = int.Parse(listView.Items[i].Name, CultureInfo.InvariantCulture);
-                                                        if (resultItem.CompareTo(result) == 0)
-                                                        {
-                                                            lvItemPosInList = i;
-                                                            break;
-                                                        }
+                                                        lvItemPosInList = i;
+                                                        break;
                                                     }
+                                                }
 
-                                                    if (lvItemPosInList >= 0)
+                                                if (lvItemPosInList >= 0)
+                                                {
+                                                    var lvItemCurrently = listView.Items[lvItemPosInList].Checked;
+
+                                                    // Only an Enabled value of exactly "1" or "0" is
+                                                    // counted as a difference. Other values are ignored.
+                                                    if (!lvItemCurrently && enabled == "1")
                                                     {
-                                                        var lvItemCurrently = listView.Items[lvItemPosInList].Checked;
+                                                        changedSettings++;
 
-                                                        // Only an Enabled value of exactly "1" or "0" is
-                                                        // counted as a difference. Other values are ignored.
-                                                        if (!lvItemCurrently && enabled == "1")
-                                                        {
-                                                            changedSettings++;
+                                                        listView.Items[lvItemPosInList].ForeColor = Color.Gray;
+                                                        listView.Items[lvItemPosInList].Font = new Font(listView.Font, FontStyle.Bold);
+                                                        listView.Items[lvItemPosInList].Text += "   ";
+                                                    }
+                                                    else if (lvItemCurrently && enabled == "0")
+                                                    {
+                                                        changedSettings++;
 
-                                                            listView.Items[lvItemPosInList].ForeColor = Color.Gray;
-                                                            listView.Items[lvItemPosInList].Font = new Font(listView.Font, FontStyle.Bold);
-                                                            listView.Items[lvItemPosInList].Text += "   ";
-                                                        }
-                                                        else if (lvItemCurrently && enabled == "0")
-                                                        {
-                                                            changedSettings++;
-
-                                                            listView.Items[lvItemPosInList].ForeColor = Color.Gray;
-                                                            listView.Items[lvItemPosInList].Font = new Font(listView.Font, FontStyle.Bold);
-                                                            listView.Items[lvItemPosInList].Text += "   ";
-                                                        }
+                                                        listView.Items[lvItemPosInList].ForeColor = Color.Gray;
+                                                        listView.Items[lvItemPosInList].Font = new Font(listView.Font, FontStyle.Bold);
+                                                        listView.Items[lvItemPosInList].Text += "   ";
                                                     }
                                                 }
                                             }
