@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DoNotSpy11.Service;
-using Microsoft.Win32;
 using Xunit;
 
 namespace DoNotSpy11.Tests
@@ -39,10 +38,16 @@ namespace DoNotSpy11.Tests
         [Fact]
         public void CommandLineSwitchesApplyTheFileSilentlyAndTheLogSwitchWritesLogTxt()
         {
-            // The program writes in its own process, so its result is read from Mono's store.
+            // The program writes in its own process, so its result is read from Mono's store; the
+            // key is removed there too (tweak off), as a write of this process would be saved late.
             var gameDvr = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") ?? "/etc/mono/registry",
-                "LocalMachine", "software", "policies", "microsoft", "windows", "gamedvr", "values.xml");
-            Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\GameDVR", "AllowGameDVR", 1);
+                "LocalMachine", "software", "policies", "microsoft", "windows", "gamedvr");
+            if (Directory.Exists(gameDvr))
+            {
+                Directory.Delete(gameDvr, true);
+            }
+
+            gameDvr = Path.Combine(gameDvr, "values.xml");
 
             RunProgram("/SilentXmlApply \"" + WriteSettings("<Setting ID=\"8\" Enabled=\"1\" />") + "\"");
             Assert.Contains("type=\"int\">0<", File.ReadAllText(gameDvr));
