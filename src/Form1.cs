@@ -234,6 +234,7 @@ namespace DoNotSpy11
             }
             catch (Exception ex)
             {
+                // XmlSettingsService has already shown the error.
                 LogService.LogError(ex);
             }
         }

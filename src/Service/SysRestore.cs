@@ -91,6 +91,9 @@ namespace DoNotSpy11.Service
             return EnableSR(Environment.GetEnvironmentVariable("SystemDrive") + "\\");
         }
 
+        /// <summary>
+        /// Windows keeps RPSessionInterval = 1 while System Restore is on.
+        /// </summary>
         public static bool SystemRestoreIsEnabled()
         {
             var value = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion\SystemRestore", "RPSessionInterval", 0);
