@@ -49,15 +49,21 @@ namespace DoNotSpy11
                 {
                     MessageBox.Show((new Win32Exception(intReturnCode)).Message);
                     _mayEnd = true;
-                    timer1.Enabled = false;
-                    Close();
+                    BeginInvoke(new MethodInvoker(() =>
+                    {
+                        timer1.Enabled = false;
+                        Close();
+                    }));
                 }
                 else
                 {
                     SysRestore.EndRestore(seqNum);
                     _mayEnd = true;
-                    timer1.Enabled = false;
-                    Close();
+                    BeginInvoke(new MethodInvoker(() =>
+                    {
+                        timer1.Enabled = false;
+                        Close();
+                    }));
                 }
             }
             catch (Exception exception)

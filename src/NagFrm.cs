@@ -38,8 +38,9 @@ namespace DoNotSpy11
 
                     if (response != null)
                     {
+                        var statusCode = response.StatusCode;
                         response.Close();
-                        return response.StatusCode == HttpStatusCode.OK;
+                        return statusCode == HttpStatusCode.OK;
                     }
                     return false;
                 }
@@ -157,7 +158,7 @@ namespace DoNotSpy11
 
                     var googleUri = new Uri(url + ScreenWebsite + "&lang=" + lang);
                     var html = _client.DownloadString(googleUri).Trim();
-                    if (LoadUrl(html))
+                    if (IsOwnHttpsUrl(html) && LoadUrl(html))
                     {
                         SaveID(_currentId.ToString(CultureInfo.InvariantCulture));
                         ShowDialog();
@@ -172,11 +173,25 @@ namespace DoNotSpy11
                 {
                     Close();
                 }
-                _client.Dispose();
             }
             catch (Exception)
             {
             }
+            finally
+            {
+                _client.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The page to show may come from the plain-http host, so only an https page on the
+        /// program's own site is loaded.
+        /// </summary>
+        private static bool IsOwnHttpsUrl(string url)
+        {
+            var ownHost = new Uri(WebUrl1).Host;
+            return Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.Scheme == Uri.UriSchemeHttps &&
+                   (uri.Host == ownHost || uri.Host.EndsWith("." + ownHost, StringComparison.OrdinalIgnoreCase));
         }
 
         private bool LoadUrl(string url)

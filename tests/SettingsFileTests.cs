@@ -54,7 +54,7 @@ namespace DoNotSpy11.Tests
 
             RunProgram("/SilentXmlApplyDoLog \"" + WriteSettings("<Setting ID=\"8\" Enabled=\"0\" />") + "\"");
             Assert.Contains("type=\"int\">1<", File.ReadAllText(gameDvr));
-            Assert.Equal(new[] { "", "--- Setting (8) ---", "Was enabled", "Was disabled", "************ DONE **********" },
+            Assert.Equal(new[] { "", "--- Setting (8) ---", "Was enabled", "Is disabled", "************ DONE **********" },
                 File.ReadAllLines(Path.Combine(_folder, "log.txt")));
         }
 

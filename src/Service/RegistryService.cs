@@ -77,9 +77,7 @@ namespace DoNotSpy11.Service
         {
             try
             {
-                // Checking first makes a missing value a silent no-op. RegistryValueExists also
-                // reports false for a value whose data is the string "-1", so such a value is
-                // never deleted here.
+                // Checking first makes a missing value a silent no-op.
                 if (RegistryValueExists(key, value))
                 {
                     RegistryKey regKeyRootBranch = null;
@@ -94,9 +92,7 @@ namespace DoNotSpy11.Service
                     // the existence check and this call.
                     deleteRegValueKey.DeleteValue(value, false);
 
-                    // This closes the shared root hive object, not the opened subkey; the subkey
-                    // handle is left to finalisation.
-                    regKeyRootBranch.Close();
+                    deleteRegValueKey.Close();
                 }
             }
             catch (Exception ex)
@@ -119,10 +115,12 @@ namespace DoNotSpy11.Service
 
                 GetRegPathWithoutKeyRootBranch(ref regKeyRootBranch, ref regPath, key);
 
-                // Opening for write acts only as an existence test; the key it returns is not used
-                // or closed.
-                if (regKeyRootBranch.OpenSubKey(regPath, true) != null)
+                // Opening for write acts only as an existence test; the key it returns is closed
+                // at once.
+                var existingKey = regKeyRootBranch.OpenSubKey(regPath, true);
+                if (existingKey != null)
                 {
+                    existingKey.Close();
                     // DeleteSubKeyTree is called on the root hive with the whole path, so it
                     // removes the nested key at regPath. The false argument ignores a missing
                     // subkey.
@@ -156,10 +154,10 @@ namespace DoNotSpy11.Service
                     return false;
                 }
 
-                // Existence is decided by comparing the ToString form with "-1". A stored string
-                // "-1" or a DWORD of -1 therefore counts as absent. Any exception, such as missing
-                // rights or a malformed hive name, is logged and reported as absent.
-                return Microsoft.Win32.Registry.GetValue(key, value, "-1").ToString() != "-1";
+                // With no default, GetValue returns null for an absent value, so stored data such
+                // as "-1" still counts as present. Any exception, such as missing rights or a
+                // malformed hive name, is logged and reported as absent.
+                return Microsoft.Win32.Registry.GetValue(key, value, null) != null;
             }
             catch (Exception ex)
             {
@@ -267,10 +265,8 @@ namespace DoNotSpy11.Service
                                 break;
 
                             case RegistryValueType.MultiString:
-                                // A plain string is passed for MultiString. The registry API
-                                // expects a string array for this kind, so this write can throw at
-                                // run time.
-                                Microsoft.Win32.Registry.SetValue(curRegSetting.RegistryKey, curRegSetting.RegistryValue, val, Microsoft.Win32.RegistryValueKind.MultiString);
+                                //Because all values are a single string, we write a string-array with just one entry
+                                Microsoft.Win32.Registry.SetValue(curRegSetting.RegistryKey, curRegSetting.RegistryValue, new[] { val }, Microsoft.Win32.RegistryValueKind.MultiString);
                                 break;
 
                             case RegistryValueType.QWord:
@@ -292,8 +288,6 @@ namespace DoNotSpy11.Service
                             //Check if setting has a HKCU equivalent
                             var regKeyHkcu = curRegSetting.RegistryKey.Replace("HKEY_LOCAL_MACHINE", "HKEY_CURRENT_USER");
 
-                            // RegistryValueExists treats a stored "-1" as absent, so an HKCU value
-                            // holding -1 is not updated here.
                             if (RegistryValueExists(regKeyHkcu, curRegSetting.RegistryValue))
                             {
                                 //Check what data type it is
@@ -315,7 +309,7 @@ namespace DoNotSpy11.Service
                                         break;
 
                                     case RegistryValueType.MultiString:
-                                        Microsoft.Win32.Registry.SetValue(regKeyHkcu, curRegSetting.RegistryValue, val, Microsoft.Win32.RegistryValueKind.MultiString);
+                                        Microsoft.Win32.Registry.SetValue(regKeyHkcu, curRegSetting.RegistryValue, new[] { val }, Microsoft.Win32.RegistryValueKind.MultiString);
                                         break;
 
                                     case RegistryValueType.QWord:
@@ -386,6 +380,12 @@ namespace DoNotSpy11.Service
                 //get the registry value
                 var curVal = Microsoft.Win32.Registry.GetValue(regKey, regValue, 99);
 
+                //a MultiString value is written with just one entry, which is compared as the value data
+                if (curVal is string[] multiString)
+                {
+                    curVal = string.Join(Environment.NewLine, multiString);
+                }
+
                 //check if setting is supposed to be removed when enabled, and the registry setting has indeed been removed (or the whole key has been removed)
                 if ((curVal == null || curVal.ToString() == 99.ToString(CultureInfo.InvariantCulture)) && regValEnabled == "removed")
                 {
@@ -422,15 +422,14 @@ namespace DoNotSpy11.Service
                         {
                             settingValBytes[i] = Convert.ToByte(regValEnabled.Substring(i, 1), CultureInfo.InvariantCulture);
                         }
-                        // A length mismatch clears the flag but the loop below still runs. If the
-                        // stored array is longer than the expected one, indexing past its end
-                        // throws, and the method returns false.
+                        // A length mismatch clears the flag, and the loop below then compares
+                        // nothing.
                         if (curValBytes.Length != settingValBytes.Length)
                         {
                             isBinary = false;
                         }
 
-                        for (var i = 0; i < curValBytes.Length; i++)
+                        for (var i = 0; isBinary && i < curValBytes.Length; i++)
                         {
                             if (curValBytes[i] != settingValBytes[i])
                             {

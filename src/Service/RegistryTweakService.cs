@@ -242,6 +242,8 @@ namespace DoNotSpy11.Service
                         }
                     }
                 }
+
+                rk.Close();
             }
 
             return s;
@@ -343,7 +345,7 @@ namespace DoNotSpy11.Service
             try
             {
                 // Setting states are read fresh from the registry so the state after a write can
-                // be checked. Any error returns false, which callers read as "not enabled".
+                // be checked. Any error is rethrown, so a failed check is not read as a state.
                 var tweakIsEnabled = true;
                 //get settings of current tweak, check if current tweak is enabled
                 var regSettingsBools = new bool?[registryTweak.RegistrySettings.Count];
@@ -378,7 +380,7 @@ namespace DoNotSpy11.Service
             catch (Exception ex)
             {
                 LogService.LogError(ex);
-                return false;
+                throw;
             }
         }
 
@@ -507,8 +509,8 @@ namespace DoNotSpy11.Service
         {
             try
             {
-                // CurrentlyApplying blocks a second run while one is in progress. It is not
-                // cleared when an exception escapes, so after a failure later calls do nothing.
+                // CurrentlyApplying blocks a second run while one is in progress. It is also
+                // cleared when an exception escapes, so a failed run does not block later ones.
                 if (!CurrentlyApplying)
                 {
                     CurrentlyApplying = true;
@@ -666,6 +668,7 @@ namespace DoNotSpy11.Service
             }
             catch (Exception ex)
             {
+                CurrentlyApplying = false;
                 LogService.LogError(ex);
                 throw;
             }

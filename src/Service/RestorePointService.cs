@@ -31,6 +31,7 @@ namespace DoNotSpy11.Service
                             case DialogResult.Yes:
                                 var frmRestore = new FrmRestore();
                                 frmRestore.ShowDialog();
+                                frmRestore.Dispose();
                                 _restorePointCreatedThisSession = true;
                                 break;
                             case DialogResult.No:

@@ -234,11 +234,9 @@ namespace DoNotSpy11.Service
                                                             sw.WriteLine(tweakWasEnabled
                                                                 ? LocalizationService.GetTranslation("Log_Status_WasEnabled")
                                                                 : LocalizationService.GetTranslation("Log_Status_WasDisabled"));
-                                                            // A tweak that is not enabled is logged with the
-                                                            // WasDisabled text.
                                                             sw.WriteLine(enabled == "1"
                                                                 ? LocalizationService.GetTranslation("Log_Status_IsEnabled")
-                                                                : LocalizationService.GetTranslation("Log_Status_WasDisabled"));
+                                                                : LocalizationService.GetTranslation("Log_Status_IsDisabled"));
                                                             originalLvItems[itemToHandle].Checked = (enabled == "1");
                                                         }
                                                     }
@@ -263,7 +261,7 @@ namespace DoNotSpy11.Service
                                                                 : LocalizationService.GetTranslation("Log_Status_WasDisabled"));
                                                             sw.WriteLine(enabled == "1"
                                                                 ? LocalizationService.GetTranslation("Log_Status_IsEnabled")
-                                                                : LocalizationService.GetTranslation("Log_Status_WasDisabled"));
+                                                                : LocalizationService.GetTranslation("Log_Status_IsDisabled"));
                                                             originalTreeNodes[itemToHandle].Checked = (enabled == "1");
                                                         }
                                                     }
