@@ -22,6 +22,12 @@ namespace DoNotSpy11.Tests
             return _service.TweakIsEnabledAndShouldBeChecked(ref tweak);
         }
 
+        private static RegistryTweak TweakWith(RegistrySetting setting)
+        {
+            return new RegistryTweak(99, Category.Privacy, new SupportedSystem[0], false, false, Recommendation.None, new List<RegistrySetting> { setting }, false, -1, -1,
+                RegistryPlatform.Any, SupportedProduct.Any, SupportedUserLicense.Any);
+        }
+
         [Theory]
         [InlineData(1)] // a plain value
         [InlineData(2)] // off data "removed"
@@ -51,12 +57,21 @@ namespace DoNotSpy11.Tests
         {
             const string key = @"HKEY_CURRENT_USER\SOFTWARE\DoNotSpy11Tests";
             Registry.SetValue(key, "Marker", 5);
-            var settings = new List<RegistrySetting> { new RegistrySetting(key, "Marker", "exists", "removed", RegistryValueType.DWord, OverridingRegistryHive.Coexisting) };
-            var tweak = new RegistryTweak(99, Category.Privacy, new SupportedSystem[0], false, false, Recommendation.None, settings, false, -1, -1,
-                RegistryPlatform.Any, SupportedProduct.Any, SupportedUserLicense.Any);
+            var tweak = TweakWith(new RegistrySetting(key, "Marker", "exists", "removed", RegistryValueType.DWord, OverridingRegistryHive.Coexisting));
 
             Assert.True(TurnAndReadBack(tweak, true));
             Assert.Equal(5, Registry.GetValue(key, "Marker", null));
+            Assert.False(TurnAndReadBack(tweak, false));
+        }
+
+        [Fact]
+        public void MultiStringSettingIsWrittenAsOneEntryAndReadsBackOnAndOff()
+        {
+            const string key = @"HKEY_CURRENT_USER\SOFTWARE\DoNotSpy11Tests";
+            var tweak = TweakWith(new RegistrySetting(key, "Lines", "on", "off", RegistryValueType.MultiString, OverridingRegistryHive.Coexisting));
+
+            Assert.True(TurnAndReadBack(tweak, true));
+            Assert.Equal(new[] { "on" }, Registry.GetValue(key, "Lines", null));
             Assert.False(TurnAndReadBack(tweak, false));
         }
 
